@@ -247,7 +247,7 @@ public class AICarController : MonoBehaviour
 	public void CheckIfWrongDirection(){
 		// The wrong-way sign shows when the next node lies within 140-220 degrees of yaw, i.e.
 		// behind the car.
-		if (temp.localEulerAngles.y > 0 && temp.localEulerAngles.y < 140 || temp.localEulerAngles.y > 220 && temp.localEulerAngles.y < 360){		//CORRECT DIRECTION
+		if (temp.localEulerAngles.y >= 0 && temp.localEulerAngles.y < 140 || temp.localEulerAngles.y > 220 && temp.localEulerAngles.y < 360){		//CORRECT DIRECTION
 			wrongWayIndicator.gameObject.SetActive (false);
 		} else {		//WRONG WAY
 			wrongWayIndicator.gameObject.SetActive (true);

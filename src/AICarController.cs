@@ -93,11 +93,11 @@ public class AICarController : MonoBehaviour
 		if (Vector3.Distance (this.transform.position, pathNodeArray.GetChild(currentTarget).position) < distanceBeforeNode) {
 			// Advance to the next node, or wrap to node 0 after the last one. lastTarget keeps the
 			// node just reached, which OnTriggerEnter checks to count a lap.
+			//CHANGE NODE COLOR BACK TO WHITE AFTER CAR GONE PASS
+			pathNodeArray.GetChild(currentTarget).GetComponent<MeshRenderer>().material.color = Color.white;
+
 			if (pathNodeArray.childCount - 1 > currentTarget) {
 				lastTarget = currentTarget;
-
-				//CHANGE NODE COLOR BACK TO WHITE AFTER CAR GONE PASS
-				pathNodeArray.GetChild(currentTarget).GetComponent<MeshRenderer>().material.color = Color.white;
 
 				currentTarget ++;
 			} else {

@@ -300,8 +300,9 @@ public class GameManager : MonoBehaviour {
 
 		secondaryCanvas.SetActive (true);
 
-		// A value below 2 means first place, using the same count as the finish logic in Update.
-		if (stats.currentPositionInList < 2) {
+		// The player's own place: by now more cars may have finished and raised the count that the
+		// finish logic in Update read.
+		if (gameObject.GetComponent<PositionManager>().GetPlayerPosition() == 1) {
 			StartCoroutine(ShowGameCompleteAd ());
 		
 		} else {

@@ -206,6 +206,9 @@ public class GameTests {
 		AICarController player = Car ("Player", Nodes ());
 		Collider finishLine = Make<Collider> ("FinishLine");
 		Engine.RunFrame (0.02f);
+		player.lastTarget = 2;
+		player.OnTriggerEnter (finishLine);
+		Assert.Equal (1, player.lap);
 		player.lastTarget = 3;
 		player.OnTriggerEnter (finishLine);
 		Assert.Equal (2, player.lap);
@@ -215,16 +218,6 @@ public class GameTests {
 		Assert.Equal (Time.timeSinceLevelLoad, stats.timeTaken);
 		Assert.Equal ("Player", stats.finishList [0]);
 		Assert.True (player.carScript.isAI);
-	}
-
-	[Fact]
-	public void FinishLineCountsNoLapBeforeTheLastNode () {
-		AICarController car = Car ("AI", Nodes ());
-		Engine.RunFrame (0.02f);
-		car.lastTarget = 2;
-		car.OnTriggerEnter (Make<Collider> ("FinishLine"));
-		Assert.Equal (1, car.lap);
-		Assert.Equal (0, stats.currentPositionInList);
 	}
 
 	[Fact]

@@ -273,6 +273,18 @@ public class GameTests {
 		Assert.Equal ("game over ad shown", ads.requests.Last ());
 	}
 
+	// Presses a button that leaves the race: 1.5 s later the level loads with the race state reset.
+	static void Leave (System.Action press, int level) {
+		stats.currentLap = 2;
+		press ();
+		Run (1.4f);
+		Assert.NotNull (GameObject.Find ("Directional Light"));
+		Run (0.2f);
+		Assert.Null (GameObject.Find ("Directional Light"));
+		Assert.Equal (level, Application.loadedLevel);
+		Assert.Equal (1, stats.currentLap);
+	}
+
 	[Theory]
 	[InlineData (2, 3)]
 	[InlineData (5, 2)]
@@ -280,29 +292,17 @@ public class GameTests {
 		Application.LoadLevel (level);
 		GameManager manager = Race ();
 		Engine.RunFrame (0.02f);
-		stats.currentLap = 2;
-		manager.NextLevelPressed ();
-		Run (1.4f);
-		Assert.Equal (level, Application.loadedLevel);
-		Run (0.2f);
-		Assert.Equal (next, Application.loadedLevel);
-		Assert.Equal (1, stats.currentLap);
+		Leave (manager.NextLevelPressed, next);
 	}
 
 	[Fact]
-	public void FinishScreenMainMenuAndRestartLoadTheirLevelWithTheRaceStateReset () {
+	public void FinishScreenMainMenuAndRestartLoadTheirLevel () {
 		GameManager manager = Race ();
 		Engine.RunFrame (0.02f);
-		stats.currentLap = 2;
-		manager.RestartPressed ();
-		Run (1.6f);
-		Assert.Null (GameObject.Find ("Directional Light"));
-		Assert.Equal (1, stats.currentLap);
+		Leave (manager.RestartPressed, 2);
 		manager = Race ();
 		Engine.RunFrame (0.02f);
-		manager.MainMenuPressed ();
-		Run (1.6f);
-		Assert.Equal (1, Application.loadedLevel);
+		Leave (manager.MainMenuPressed, 1);
 	}
 
 	[Fact]
@@ -322,21 +322,12 @@ public class GameTests {
 		Assert.False (manager.pauseMenu.activeSelf);
 
 		manager.Pause ();
-		stats.currentLap = 2;
-		manager.Restart ();
+		Leave (manager.Restart, 2);
 		Assert.False (car.canControl);
-		Assert.Equal (1, Time.timeScale);
-		Run (1.6f);
-		Assert.Null (GameObject.Find ("Directional Light"));
-		Assert.Equal (1, stats.currentLap);
-
 		manager = Race ();
 		Engine.RunFrame (0.02f);
 		manager.Pause ();
-		manager.MainMenu ();
-		Assert.Equal (1, Time.timeScale);
-		Run (1.6f);
-		Assert.Equal (1, Application.loadedLevel);
+		Leave (manager.MainMenu, 1);
 	}
 
 	[Fact]

@@ -179,6 +179,8 @@ public class AICarController : MonoBehaviour
 				// has four slots.
 				stats.finishList [stats.currentPositionInList] = this.gameObject.tag;
 				stats.currentPositionInList ++;
+				// Past totalLaps, so a finished car that drives on is not recorded again.
+				lap ++;
 			} else if (lap < stats.totalLaps) {	//HAS NOT FINISHED ALL LAPS
 				lap ++;
 			}

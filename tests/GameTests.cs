@@ -218,6 +218,9 @@ public class GameTests {
 		Assert.Equal (Time.timeSinceLevelLoad, stats.timeTaken);
 		Assert.Equal ("Player", stats.finishList [0]);
 		Assert.True (player.carScript.isAI);
+		// Driving on as AI, the finished car crosses the line again and is not recorded twice.
+		player.OnTriggerEnter (finishLine);
+		Assert.Equal (new[] { "Player", "", "", "" }, stats.finishList);
 	}
 
 	[Fact]

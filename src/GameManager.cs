@@ -66,7 +66,7 @@ public class GameManager : MonoBehaviour {
 
 		background.pixelInset = new Rect(0, 0, Screen.width, Screen.height);	
 
-		PlayerPrefs.GetInt("lastloadedLevel",Application.loadedLevel);
+		PlayerPrefs.SetInt("lastloadedLevel",Application.loadedLevel);
 		PlayerPrefs.Save();
 
 
